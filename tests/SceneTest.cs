@@ -1,0 +1,72 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using WelleNex.InteractionKit;
+using Xunit;
+
+// The engine's state is static, so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace WelleNex.InteractionKit.Tests
+{
+	/// <summary>
+	/// Each test starts from an empty scene with no PlayerPrefs, and reads what the kit writes to the
+	/// console.
+	/// </summary>
+	public abstract class SceneTest : IDisposable
+	{
+		readonly TextWriter standardOut = Console.Out;
+		protected readonly StringWriter console = new StringWriter();
+
+		protected SceneTest()
+		{
+			SceneManager.LoadScene("Test");
+			Engine.RunFrames();
+			PlayerPrefs.DeleteAll();
+			Console.SetOut(console);
+		}
+
+		public void Dispose()
+		{
+			Console.SetOut(standardOut);
+		}
+
+		protected static InteractionKit Kit(InteractionKit.DetectionMode mode)
+		{
+			new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+			new GameObject("Player");
+			InteractionKit kit = new GameObject("Kit").AddComponent<InteractionKit>();
+			kit.detectionMode = mode;
+			return kit;
+		}
+
+		/// <summary>
+		/// A parent with a collider, and a child holding the Interact.
+		/// </summary>
+		protected static Interact Interactable(string name, Vector3 position, params Interact.InteractLogic[] events)
+		{
+			GameObject parent = new GameObject(name);
+			parent.transform.position = position;
+			parent.AddComponent<SphereCollider>();
+			GameObject child = new GameObject(name + " Interact");
+			child.transform.parent = parent.transform;
+			Interact interact = child.AddComponent<Interact>();
+			interact.nameOfObject = name;
+			interact.interactLogic = events;
+			return interact;
+		}
+
+		protected static Logic.Condition PrefCondition(Logic.LogicType type, string key, Logic.PlayerPrefLogicOperator op, string compare = "")
+		{
+			return new Logic.Condition { logicType = type, ppKey = key, ppOperator = op, compare = compare };
+		}
+
+		protected static Interact.InteractLogic Event(params Logic.Condition[] conditions)
+		{
+			Interact.InteractLogic il = new Interact.InteractLogic();
+			il.logic.conditions = conditions;
+			return il;
+		}
+	}
+}
