@@ -170,10 +170,10 @@ namespace WelleNex.InteractionKit
         }
 
         /// <summary>
-        /// Must be called before use. It resolves the audio sources, camera, player object and
-        /// sprite renderer by name, and wires the GUI button. Update does not call it.
+        /// Runs once before the first Update. It resolves the audio sources, camera, player object
+        /// and sprite renderer by name, and wires the GUI button.
         /// </summary>
-        public void Iniciar()
+        public void Start()
         {
             if (useThisAudioSourceTrigger == null)
             {

@@ -14,7 +14,7 @@ namespace WelleNex.InteractionKit
 		[Header("uGUI References")]
 		public Canvas canvas;
 		/// <summary>
-		/// Only assigned by Iniciar when the canvas has a CanvasScaler; MoveToInteractionObject
+		/// Only assigned by Start when the canvas has a CanvasScaler; MoveToInteractionObject
 		/// reads its reference resolution every frame, so world-space placement cannot run without
 		/// it.
 		/// </summary>
@@ -60,10 +60,10 @@ namespace WelleNex.InteractionKit
 		Coroutine onInteractionChangedCoroutine;
 
 		/// <summary>
-		/// Must run before the first LateUpdate: it fills the backups that Static placement
+		/// Runs once before the first LateUpdate: it fills the backups that Static placement
 		/// restores and that dynamic scaling divides by, and sets the static instance.
 		/// </summary>
-		public void Iniciar()
+		public void Start()
 		{
 			com = this;
 			
