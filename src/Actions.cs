@@ -27,7 +27,7 @@ namespace WelleNex.InteractionKit
 			public string functionName = "NameOfFunction";
 			public SendMessageArgument argType;
 			public string stringArg = string.Empty;
-			public float intArg;
+			public int intArg;
 			public float floatArg;
 			public bool booleanArg;
 			public GameObject goArg;
@@ -99,10 +99,6 @@ namespace WelleNex.InteractionKit
 				return null;
 			}
 		}
-		/// <summary>
-		/// findDestination is not copied, so a cloned entry starts with an empty search name and
-		/// only reaches its stored destination.
-		/// </summary>
 		public static SendMessageAction[] Clone(SendMessageAction[] old)
 		{
 			if(old != null){
@@ -110,6 +106,7 @@ namespace WelleNex.InteractionKit
 				for(int i=0;i<o1.Length;i++){
 					o1[i] = new SendMessageAction();
 					o1[i].destination = old[i].destination;
+					o1[i].findDestination = old[i].findDestination;
 					o1[i].functionName = old[i].functionName;
 					o1[i].argType = old[i].argType;
 					o1[i].stringArg = old[i].stringArg;
@@ -286,8 +283,6 @@ namespace WelleNex.InteractionKit
 						}else if(ma.argType==SendMessageArgument.SendString){
 							ma.destination.SendMessage(ma.functionName,ma.stringArg,SendMessageOptions.DontRequireReceiver);
 						}else if(ma.argType==SendMessageArgument.SendInt){
-							// intArg is declared float, so SendInt passes a boxed float. A
-							// receiver whose parameter is int will not match it.
 							ma.destination.SendMessage(ma.functionName,ma.intArg,SendMessageOptions.DontRequireReceiver);
 						}else if(ma.argType==SendMessageArgument.SendFloat){
 							ma.destination.SendMessage(ma.functionName,ma.floatArg,SendMessageOptions.DontRequireReceiver);

@@ -719,11 +719,11 @@ namespace WelleNex.InteractionKit
         {
             if (raycastFrom != null)
             {
-                hits = Physics.RaycastAll(raycastFrom.position + customOffset, raycastFrom.forward, maxRaycastDistance);
+                rfoHits = Physics.RaycastAll(raycastFrom.position + customOffset, raycastFrom.forward, maxRaycastDistance);
 
-                for (int i = 0; i < hits.Length; i++)
+                for (int i = 0; i < rfoHits.Length; i++)
                 {
-                    hit = hits[i];
+                    hit = rfoHits[i];
 
                     findInteraction = FindInteractionFromTransform(hit.transform, hit.distance);
 

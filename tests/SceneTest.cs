@@ -62,11 +62,39 @@ namespace WelleNex.InteractionKit.Tests
 			return new Logic.Condition { logicType = type, ppKey = key, ppOperator = op, compare = compare };
 		}
 
+		/// <summary>
+		/// Runs the event on a door through Interact.Run, with the kit in the scene.
+		/// </summary>
+		protected static Interact RunEvent(Interact.InteractLogic il)
+		{
+			Kit(InteractionKit.DetectionMode.Distance3D);
+			Interact interact = Interactable("Door", Vector3.zero, il);
+			Engine.RunFrames();
+			interact.Run();
+			return interact;
+		}
+
 		protected static Interact.InteractLogic Event(params Logic.Condition[] conditions)
 		{
 			Interact.InteractLogic il = new Interact.InteractLogic();
 			il.logic.conditions = conditions;
 			return il;
 		}
+	}
+
+	/// <summary>
+	/// Takes what a SendMessage action hands it.
+	/// </summary>
+	public class Receiver : MonoBehaviour
+	{
+		public object received;
+
+		void Take() { received = "none"; }
+		void Take(int value) { received = value; }
+		void Take(float value) { received = value; }
+		void Take(string value) { received = value; }
+		void Take(bool value) { received = value; }
+		void Take(GameObject value) { received = value; }
+		void Take(Transform value) { received = value; }
 	}
 }
