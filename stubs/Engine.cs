@@ -170,7 +170,7 @@ namespace UnityEngine
 		public static float timeSinceLevelLoad { get; internal set; }
 	}
 
-	public enum KeyCode { None = 0, E = 101, F = 102 }
+	public enum KeyCode { None = 0, E = 101 }
 
 	/// <summary>
 	/// A key or button released through ReleaseKey or ReleaseButton is up during the next frame.
@@ -300,8 +300,8 @@ namespace UnityEngine
 
 	public static class Screen
 	{
-		public static int width { get; set; } = 1280;
-		public static int height { get; set; } = 720;
+		public static int width { get; } = 1280;
+		public static int height { get; } = 720;
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using WelleNex.InteractionKit;
+using UnityEngine.UI;
 using Xunit;
 
 // The engine's state is static, so tests run one at a time.
@@ -32,12 +32,23 @@ namespace WelleNex.InteractionKit.Tests
 			Console.SetOut(standardOut);
 		}
 
+		protected static Transform Player
+		{
+			get { return GameObject.Find("Player").transform; }
+		}
+
+		/// <summary>
+		/// The kit, a camera and a player at the origin looking along +z; selection is refreshed every
+		/// frame.
+		/// </summary>
 		protected static InteractionKit Kit(InteractionKit.DetectionMode mode)
 		{
 			new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
 			new GameObject("Player");
 			InteractionKit kit = new GameObject("Kit").AddComponent<InteractionKit>();
 			kit.detectionMode = mode;
+			kit.triggerWithKeycode = KeyCode.E;
+			kit.secondsUntilDistancesAreUpdated = 0;
 			return kit;
 		}
 
@@ -57,9 +68,53 @@ namespace WelleNex.InteractionKit.Tests
 			return interact;
 		}
 
+		protected static InteractionKitGUI Gui(InteractionKitGUI.UIPlacement placement)
+		{
+			GameObject canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas), typeof(CanvasScaler));
+			InteractionKitGUI gui = canvas.AddComponent<InteractionKitGUI>();
+			gui.canvas = canvas.GetComponent<Canvas>();
+			gui.uiPlacement = placement;
+			gui.placement = (RectTransform)new GameObject("Placement", typeof(RectTransform), typeof(CanvasGroup)).transform;
+			gui.uiContainer = (RectTransform)new GameObject("Container", typeof(RectTransform)).transform;
+			gui.nameText = new GameObject("Name").AddComponent<Text>();
+			gui.typeText = new GameObject("Type").AddComponent<Text>();
+			gui.hotKeyText = new GameObject("HotKey").AddComponent<Text>();
+			gui.uiIcon = new GameObject("Icon").AddComponent<Image>();
+			gui.defaultInteractionIcon = new Sprite("default");
+			return gui;
+		}
+
 		protected static Logic.Condition PrefCondition(Logic.LogicType type, string key, Logic.PlayerPrefLogicOperator op, string compare = "")
 		{
 			return new Logic.Condition { logicType = type, ppKey = key, ppOperator = op, compare = compare };
+		}
+
+		protected static Interact.InteractLogic Event(params Logic.Condition[] conditions)
+		{
+			Interact.InteractLogic il = new Interact.InteractLogic();
+			il.logic.conditions = conditions;
+			return il;
+		}
+
+		protected static void Store(string key, object value)
+		{
+			if (value is int i)
+			{
+				PlayerPrefs.SetInt(key, i);
+			}
+			else if (value is float f)
+			{
+				PlayerPrefs.SetFloat(key, f);
+			}
+			else if (value is string s)
+			{
+				PlayerPrefs.SetString(key, s);
+			}
+		}
+
+		protected static Actions.PlayerPrefsActions AddToInt(string key)
+		{
+			return new Actions.PlayerPrefsActions { action = Actions.PlayerPrefsActionType.AddToInt, key = key, intArg = 1 };
 		}
 
 		/// <summary>
@@ -69,16 +124,8 @@ namespace WelleNex.InteractionKit.Tests
 		{
 			Kit(InteractionKit.DetectionMode.Distance3D);
 			Interact interact = Interactable("Door", Vector3.zero, il);
-			Engine.RunFrames();
 			interact.Run();
 			return interact;
-		}
-
-		protected static Interact.InteractLogic Event(params Logic.Condition[] conditions)
-		{
-			Interact.InteractLogic il = new Interact.InteractLogic();
-			il.logic.conditions = conditions;
-			return il;
 		}
 	}
 
