@@ -58,21 +58,23 @@ namespace WelleNex.InteractionKit.Tests
 			Kit(Mode.Distance3D);
 			Door();
 			Engine.RunFrames(4);
-			Input.ReleaseKey(KeyCode.E);
-			Engine.RunFrames();
+			ReleaseE();
 			Assert.Equal(0, PlayerPrefs.GetInt("runs"));
 
 			Engine.RunFrames(6);
-			Input.ReleaseKey(KeyCode.E);
-			Engine.RunFrames();
-			Input.ReleaseKey(KeyCode.E);
-			Engine.RunFrames();
+			ReleaseE();
+			ReleaseE();
 			Assert.Equal(1, PlayerPrefs.GetInt("runs"));
 
 			Engine.RunFrames(10);
+			ReleaseE();
+			Assert.Equal(2, PlayerPrefs.GetInt("runs"));
+		}
+
+		static void ReleaseE()
+		{
 			Input.ReleaseKey(KeyCode.E);
 			Engine.RunFrames();
-			Assert.Equal(2, PlayerPrefs.GetInt("runs"));
 		}
 
 		[Fact]
