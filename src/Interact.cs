@@ -129,9 +129,7 @@ namespace WelleNex.InteractionKit
 								}
 								Actions.Run(il.actions,gameObject);
 								for(int i=0;i<il.localIntVariableSetup.Length;i++){
-									// Uses il.interact, not this component. If that field is left
-									// unassigned, this throws NullReferenceException.
-									il.localIntVariableSetup[i].DoActions(il.interact);
+									il.localIntVariableSetup[i].DoActions(this);
 								}
 								if(il.changeInteractionName!=string.Empty){
 									nameOfObject = il.changeInteractionName;

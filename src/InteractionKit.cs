@@ -324,6 +324,11 @@ namespace WelleNex.InteractionKit
                         }
                     }
                 }
+                else
+                {
+                    current = null;
+                    currentParent = null;
+                }
 
             }
             else
@@ -515,7 +520,7 @@ namespace WelleNex.InteractionKit
             {
                 iGO = objects[i];
 
-                if (iGO != null && iGO.GetComponent<Interact>() != null && iGO.GetComponent<Interact>().enabled)
+                if (iGO != null && iGO.transform.parent != null && iGO.GetComponent<Interact>() != null && iGO.GetComponent<Interact>().enabled)
                 {
                     goInteract = iGO.GetComponent<Interact>();
                     distance = Vector3.Distance(customObject.position, iGO.transform.parent.position);
@@ -532,6 +537,10 @@ namespace WelleNex.InteractionKit
                             {
                                 if (iGO.transform.parent != null)
                                 {
+                                    if (current != null && current.hideGameIcon != null)
+                                    {
+                                        current.hideGameIcon.SetActive(true);
+                                    }
                                     closest = distance;
                                     current = goInteract;
                                     currentParent = iGO.transform.parent;
@@ -738,6 +747,10 @@ namespace WelleNex.InteractionKit
                         {
                             if (ObjectHasLineOfSightWithInteractionObject(raycastFrom, hit.transform, customOffset))
                             {
+                                if (current != null && current.hideGameIcon != null)
+                                {
+                                    current.hideGameIcon.SetActive(true);
+                                }
                                 closest = distance;
                                 current = findInteraction;
                                 currentParent = findInteraction.transform.parent;
@@ -871,6 +884,10 @@ namespace WelleNex.InteractionKit
                         {
                             if (RayHasLineOfSightWithInteraction3D(hits, hit, mouseRay))
                             {
+                                if (current != null && current.hideGameIcon != null)
+                                {
+                                    current.hideGameIcon.SetActive(true);
+                                }
                                 closest = distance;
                                 current = findInteraction;
                                 currentParent = findInteraction.transform.parent;
@@ -909,6 +926,10 @@ namespace WelleNex.InteractionKit
                         {
                             if (RayHasLineOfSightWithInteraction2D(hits2D, hit2D, mouseRay))
                             {
+                                if (current != null && current.hideGameIcon != null)
+                                {
+                                    current.hideGameIcon.SetActive(true);
+                                }
                                 closest = distance;
                                 current = findInteraction;
                                 currentParent = findInteraction.transform.parent;

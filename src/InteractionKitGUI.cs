@@ -208,7 +208,10 @@ namespace WelleNex.InteractionKit
 				yield return (0);
 			}
 			
-			uiIcon.sprite = defaultInteractionIcon;
+			if(uiIcon)
+			{
+				uiIcon.sprite = defaultInteractionIcon;
+			}
 		}
 		
 		[Header("Transition Options")]

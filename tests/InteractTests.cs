@@ -100,7 +100,6 @@ namespace WelleNex.InteractionKit.Tests
 			il.changeInteractionType = "Close";
 			il.removeOverrideIcon = true;
 			il.destroyInteraction = true;
-			il.interact = door;
 			il.localIntVariableSetup = new[] { new Interact.LocalIntVariableSetup { variableIntOption = Interact.VariableIntOption.SetLocalInt, compare = 7 } };
 
 			door.Run();
@@ -125,7 +124,6 @@ namespace WelleNex.InteractionKit.Tests
 			il.localIntVariableSetup = new[] { new Interact.LocalIntVariableSetup { variableSelection = Logic.VariableSelection.Ten, variableIntOption = option, compare = compare, compare2 = compare2 } };
 			Kit(InteractionKit.DetectionMode.Distance3D);
 			Interact door = Interactable("Door", Vector3.zero, il);
-			il.interact = door;
 			door.localIntVariables[9] = 5;
 
 			door.Run();
@@ -160,6 +158,7 @@ namespace WelleNex.InteractionKit.Tests
 			Engine.RunFrames();
 			Assert.Equal("Untagged", door.gameObject.tag);
 			Assert.Empty(InteractionKit.objects);
+			Assert.Null(InteractionKit.current);
 
 			Object.Destroy(chest);
 			Engine.RunFrames(2);

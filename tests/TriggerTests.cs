@@ -91,6 +91,8 @@ namespace WelleNex.InteractionKit.Tests
 			InteractionKit.InteractionLost onLost = () => lost++;
 			InteractionKit.OnInteractionChanged += onChanged;
 			InteractionKit.OnInteractionLost += onLost;
+			Interact gate = Interactable("Gate", new Vector3(0, 0, 3));
+			gate.hideGameIcon = new GameObject("Gate Icon");
 			Interact door = Door();
 			door.hideGameIcon = new GameObject("Game Icon");
 
@@ -98,6 +100,7 @@ namespace WelleNex.InteractionKit.Tests
 			Assert.Equal(1, changed);
 			Assert.Same(enter, kit.useThisAudioSourceFoundLost.clip);
 			Assert.False(door.hideGameIcon.activeSelf);
+			Assert.True(gate.hideGameIcon.activeSelf);
 
 			Player.position = new Vector3(0, 0, -10);
 			Engine.RunFrames(3);
