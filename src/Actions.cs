@@ -87,14 +87,14 @@ namespace WelleNex.InteractionKit
 		public static ObjectCreationAction[] Clone(ObjectCreationAction[] old)
 		{
 			if(old != null){
-				ObjectCreationAction[] o1 = new ObjectCreationAction[old.Length];
-				for(int i=0;i<o1.Length;i++){
-					o1[i] = new ObjectCreationAction();
-					o1[i].createObject = old[i].createObject;
-					o1[i].createLocation = old[i].createLocation;
-					o1[i].findGameObjectLocation = old[i].findGameObjectLocation;
+				ObjectCreationAction[] copy = new ObjectCreationAction[old.Length];
+				for(int i=0;i<copy.Length;i++){
+					copy[i] = new ObjectCreationAction();
+					copy[i].createObject = old[i].createObject;
+					copy[i].createLocation = old[i].createLocation;
+					copy[i].findGameObjectLocation = old[i].findGameObjectLocation;
 				}
-				return o1;
+				return copy;
 			}else{
 				return null;
 			}
@@ -102,21 +102,21 @@ namespace WelleNex.InteractionKit
 		public static SendMessageAction[] Clone(SendMessageAction[] old)
 		{
 			if(old != null){
-				SendMessageAction[] o1 = new SendMessageAction[old.Length];
-				for(int i=0;i<o1.Length;i++){
-					o1[i] = new SendMessageAction();
-					o1[i].destination = old[i].destination;
-					o1[i].findDestination = old[i].findDestination;
-					o1[i].functionName = old[i].functionName;
-					o1[i].argType = old[i].argType;
-					o1[i].stringArg = old[i].stringArg;
-					o1[i].intArg = old[i].intArg;
-					o1[i].floatArg = old[i].floatArg;
-					o1[i].booleanArg = old[i].booleanArg;
-					o1[i].goArg = old[i].goArg;
-					o1[i].transformArg = old[i].transformArg;
+				SendMessageAction[] copy = new SendMessageAction[old.Length];
+				for(int i=0;i<copy.Length;i++){
+					copy[i] = new SendMessageAction();
+					copy[i].destination = old[i].destination;
+					copy[i].findDestination = old[i].findDestination;
+					copy[i].functionName = old[i].functionName;
+					copy[i].argType = old[i].argType;
+					copy[i].stringArg = old[i].stringArg;
+					copy[i].intArg = old[i].intArg;
+					copy[i].floatArg = old[i].floatArg;
+					copy[i].booleanArg = old[i].booleanArg;
+					copy[i].goArg = old[i].goArg;
+					copy[i].transformArg = old[i].transformArg;
 				}
-				return o1;
+				return copy;
 			}else{
 				return null;
 			}
@@ -124,16 +124,16 @@ namespace WelleNex.InteractionKit
 		public static PlayerPrefsActions[] Clone(PlayerPrefsActions[] old)
 		{
 			if(old != null){
-				PlayerPrefsActions[] o1 = new PlayerPrefsActions[old.Length];
-				for(int i=0;i<o1.Length;i++){
-					o1[i] = new PlayerPrefsActions();
-					o1[i].action = old[i].action;
-					o1[i].key = old[i].key;
-					o1[i].stringArg = old[i].stringArg;
-					o1[i].floatArg = old[i].floatArg;
-					o1[i].intArg = old[i].intArg;
+				PlayerPrefsActions[] copy = new PlayerPrefsActions[old.Length];
+				for(int i=0;i<copy.Length;i++){
+					copy[i] = new PlayerPrefsActions();
+					copy[i].action = old[i].action;
+					copy[i].key = old[i].key;
+					copy[i].stringArg = old[i].stringArg;
+					copy[i].floatArg = old[i].floatArg;
+					copy[i].intArg = old[i].intArg;
 				}
-				return o1;
+				return copy;
 			}else{
 				return null;
 			}

@@ -154,10 +154,10 @@ namespace WelleNex.InteractionKit
             // the line-of-sight rays.
             rcHelper = new GameObject("InteractionKit Raycast Helper").transform;
             rcHelper.parent = transform;
-            Transform o = new GameObject("Origin").transform;
-            o.parent = transform;
-            o.position = Vector3.zero;
-            o.rotation = Quaternion.identity;
+            Transform origin = new GameObject("Origin").transform;
+            origin.parent = transform;
+            origin.position = Vector3.zero;
+            origin.rotation = Quaternion.identity;
 
 
             // Ray and collision debugging is forced off in player builds. debugLogic and
@@ -463,11 +463,11 @@ namespace WelleNex.InteractionKit
         {
             if (useThisAudioSourceTrigger.isPlaying)
             {
-                float originalAudioTransitionVolume = useThisAudioSourceTrigger.volume;
+                float originalAudioTriggerVolume = useThisAudioSourceTrigger.volume;
 
                 while (useThisAudioSourceTrigger.volume > 0.01f)
                 {
-                    useThisAudioSourceTrigger.volume -= originalAudioTransitionVolume * 0.5f;
+                    useThisAudioSourceTrigger.volume -= originalAudioTriggerVolume * 0.5f;
                     yield return 0;
                 }
 
@@ -619,19 +619,19 @@ namespace WelleNex.InteractionKit
         }
         #endregion
 
-        private bool ProximityObjectHasLineOfSightWithInteractionObject3D(Transform go, Vector3 customOffset = default(Vector3))
+        private bool ProximityObjectHasLineOfSightWithInteractionObject3D(Transform to, Vector3 customOffset = default(Vector3))
         {
 
-            if (customObject != null && go != null)
+            if (customObject != null && to != null)
             {
                 // The offset raises the ray origin, for example to eye height, when
                 // raycastVerticalOffset is non-zero. The ray length is the distance to the target,
                 // so nothing beyond it can block.
                 rcHelper.position = customObject.position + customOffset;
-                rcHelper.LookAt(go);
+                rcHelper.LookAt(to);
 
 
-                hits = Physics.RaycastAll(customObject.position + customOffset, rcHelper.TransformDirection(Vector3.forward), Vector3.Distance(customObject.position + customOffset, go.position));
+                hits = Physics.RaycastAll(customObject.position + customOffset, rcHelper.TransformDirection(Vector3.forward), Vector3.Distance(customObject.position + customOffset, to.position));
 
                 for (int i = 0; i < hits.Length; i++)
                 {
@@ -670,16 +670,16 @@ namespace WelleNex.InteractionKit
             return false;
         }
 
-        private bool ProximityObjectHasLineOfSightWithInteractionObject2D(Transform go, Vector3 customOffset = default(Vector3))
+        private bool ProximityObjectHasLineOfSightWithInteractionObject2D(Transform to, Vector3 customOffset = default(Vector3))
         {
-            if (customObject != null && go != null)
+            if (customObject != null && to != null)
             {
                 rcHelper.position = customObject.position + customOffset;
-                rcHelper.LookAt(go);
+                rcHelper.LookAt(to);
 
                 // Positions are flattened to 2D, so a z difference between the player and the
                 // target does not change the ray length.
-                hits2D = Physics2D.RaycastAll(customObject.position + customOffset, rcHelper.TransformDirection(Vector3.forward), Vector2.Distance(customObject.position + customOffset, go.position));
+                hits2D = Physics2D.RaycastAll(customObject.position + customOffset, rcHelper.TransformDirection(Vector3.forward), Vector2.Distance(customObject.position + customOffset, to.position));
 
                 for (int i = 0; i < hits2D.Length; i++)
                 {
