@@ -18,7 +18,7 @@ namespace WelleNex.InteractionKit
 		/// reads its reference resolution every frame, so world-space placement cannot run without
 		/// it.
 		/// </summary>
-		UnityEngine.UI.CanvasScaler canvasScaler; // Most code will not be executed if this is not correctly set / present
+		CanvasScaler canvasScaler; // Most code will not be executed if this is not correctly set / present
 		public Camera mainCamera;
 		
 		// Icon reference
@@ -468,7 +468,7 @@ namespace WelleNex.InteractionKit
 				// set canvas position
 				placement.transform.position = InteractionKit.currentParent.position + moveToInteractionOffset;
 				
-				// UGUI roation setting
+				// UGUI rotation setting
 				if (use2DMode)
 				{
 					// In 2D mode the prompt faces a fixed direction instead of tracking the
@@ -546,7 +546,7 @@ namespace WelleNex.InteractionKit
 			public float screenWidth;
 
 			public Vector2 anchoredPosition = Vector2.zero;
-			public Quaternion rotation = Quaternion.Euler(0,0,0);
+			public Quaternion rotation = Quaternion.identity;
 			public Vector2 anchorMin = Vector2.zero;
 			public Vector2 anchorMax = Vector2.zero;
 			public Vector3 localScale = Vector3.zero;
